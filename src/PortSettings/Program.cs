@@ -40,18 +40,30 @@ namespace PortSettings
 
                         debug_log("Bearbeite Einttaf: " + sElem);
 
-                        FTDIBUS = Registry.LocalMachine;
-                        FTDIBUS = FTDIBUS.OpenSubKey(keyname);
+                        try
+                        {
+                            FTDIBUS = Registry.LocalMachine;
+                            FTDIBUS = FTDIBUS.OpenSubKey(keyname);
 
-                        FTDIBUS = FTDIBUS.OpenSubKey(sElem);
-                        FTDIBUS = FTDIBUS.OpenSubKey("0000\\Device Parameters", true);
-                        FTDIBUS.SetValue("LatencyTimer", 1);
+                            FTDIBUS = FTDIBUS.OpenSubKey(sElem);
+                            FTDIBUS = FTDIBUS.OpenSubKey("0000\\Device Parameters", true);
+                            FTDIBUS.SetValue("LatencyTimer", 1);
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine("Fehler: " + e.Message);
+                            debug_log("Fehler: " + e.Message);
+                        }
                     }
                 }
 
-                FTDIBUS.Close();
+                FTDIBUS?.Close();
             }
-            catch { }
+            catch (Exception e)
+            {
+                Console.WriteLine("Fehler: " + e.Message);
+                debug_log("Fehler: " + e.Message);
+            }
         }
     }
 }
