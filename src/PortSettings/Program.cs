@@ -10,7 +10,7 @@ namespace PortSettings
         {
             try
             {
-                System.IO.File.AppendAllText(@"C:\Temp\\Portsettungs.txt", DateTime.Now.ToString() + " - " + text + "\r\n");
+                System.IO.File.AppendAllText(@"C:\Temp\Portsettungs.txt", DateTime.Now.ToString() + " - " + text + "\r\n");
             }
             catch { }
         }
